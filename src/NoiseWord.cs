@@ -6,13 +6,9 @@ namespace SearchEngine.Searching
 
     class NoiseWord
     {
-        /// <summary>
-        /// The cache key ignores searchLanguages, so for the next hour the lists are whatever the
-        /// first call loaded, even if a later language list differs.
-        /// </summary>
         internal static Dictionary<string, Dictionary<string, string>> GetNoiseWords(string dataFolder, List<string> searchLanguages)
         {
-            string key = "SearchEngine_NoiseWords";
+            string key = "SearchEngine_NoiseWords_" + dataFolder + "_" + string.Join(",", searchLanguages);
             object noiseWordDicObj = HttpContext.Current.Cache[key];
             if (noiseWordDicObj == null)
             {

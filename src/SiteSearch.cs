@@ -109,9 +109,7 @@ namespace SearchEngine.Searching
 
             //Split searchstring into words and stopwords
             searchWords = searchWords.ToLower();
-            // Splitting on a single space means two spaces in a row give an empty word, which is
-            // then looked up and counted like any other.
-            string[] wordSplit = searchWords.Split(' ');//In unicode U+3000 is whitespace too!
+            string[] wordSplit = searchWords.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);//In unicode U+3000 is whitespace too!
             List<string> searchLanguages = SearchLanguage.GetSearchLanguages(this.dbConnection, this.cacheKeyAppend);
             // The capacity is only a size hint: each word can gain up to three stem entries, and
             // this product is large enough to hold them.

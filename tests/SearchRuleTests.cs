@@ -15,6 +15,14 @@ namespace SearchEngine.Tests
         }
 
         [Fact]
+        public void TwoSpacesGiveTheSamePagesAsOne()
+        {
+            SiteSearch search = Host.NewSearch();
+
+            Assert.Equal(SearchTests.Links(search.GetResultAsDataTable(search.Search("search engine"))), SearchTests.Links(search.GetResultAsDataTable(search.Search("search  engine"))));
+        }
+
+        [Fact]
         public void ProtectedPageOnlyWithSearchInProtectedPages()
         {
             SiteSearch search = Host.NewSearch();
