@@ -114,9 +114,9 @@ namespace SearchEngine.Searching
             // The capacity is only a size hint: each word can gain up to three stem entries, and
             // this product is large enough to hold them.
             Dictionary<string, string> wordDic = GetWordDictionary(ref searchWords, wordSplit, searchWords.Length * searchLanguages.Count);
-            // Uses the unstemmed words, so the real word count per language does not grow when
-            // stems are added.
-            Dictionary<string, int> realNoOfWordInQuery = GetNoOfWordsRemovedFromNoiseWords(wordSplit, searchLanguages);
+            // Uses the distinct unstemmed words, as the dictionary holds each word once, so the real
+            // word count per language grows neither with repeated words nor with stems.
+            Dictionary<string, int> realNoOfWordInQuery = GetNoOfWordsRemovedFromNoiseWords(wordSplit.Distinct().ToArray(), searchLanguages);
 
             // Stemming must come after the counts above, because it adds dictionary keys that are
             // not words the user typed.

@@ -41,6 +41,8 @@ namespace SearchEngine.Tests
             Assert.Equal(new[] { "/search-engine.html", "/indexing.html", "/tips.html" }, Links(search.GetResultAsDataTable(result)));
             search.Using = SiteSearch.SearchUsing.And;
             Assert.Equal(new[] { "/search-engine.html", "/indexing.html" }, Links(search.GetResultAsDataTable(result)));
+            // A repeated word is one word to match.
+            Assert.Equal(new[] { "/search-engine.html", "/indexing.html" }, Links(search.GetResultAsDataTable(search.Search("search search engine"))));
         }
 
         internal static string[] Links(DataTable table)
