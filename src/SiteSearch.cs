@@ -123,9 +123,7 @@ namespace SearchEngine.Searching
             if(useStemming)
                 GetStemWords(wordDic);
 
-            List<Page> result = GetResult(wordDic, realNoOfWordInQuery, searchPhrase);
-
-            return result;
+            return GetResult(wordDic, realNoOfWordInQuery, searchPhrase);
 
         }
 
@@ -200,7 +198,6 @@ namespace SearchEngine.Searching
             List<Page> pageResultList = new List<Page>();
             Dictionary<long, List<string>> pageWordDic = new Dictionary<long, List<string>>();
             Dictionary<long, int> pageRankDic = new Dictionary<long, int>();
-            Page page;
 
             // Enumerating runs the query; one page comes back once for each matching word, so the
             // first row creates the Page and later rows only add to it.
@@ -211,17 +208,15 @@ namespace SearchEngine.Searching
                     pageWordDic.Add(w.PageID, new List<string>());
                     pageRankDic.Add(w.PageID, 0);
 
-                    page = new Page(w.PageID, w.Link, w.Title, w.Language, w.Description, w.Protected);
-                    pageResultList.Add(page);
+                    pageResultList.Add(new Page(w.PageID, w.Link, w.Title, w.Language, w.Description, w.Protected));
                 }
 
                 pageWordDic[w.PageID].Add(w.Word1);
                 pageRankDic[w.PageID] += w.Rank + rankOnEachWord;
             }
 
-            foreach (Page p in pageResultList)
+            foreach (Page page in pageResultList)
             {
-                page = p;
                 page.Words = pageWordDic[page.PageID];
                 page.Rank = pageRankDic[page.PageID];
                 // Throws KeyNotFoundException if a page's language is not in the count dictionary,
@@ -230,9 +225,8 @@ namespace SearchEngine.Searching
 
                 GetRank(page, searchPhrase);
             }
-            
-            List<Page> result = pageResultList;
-            return result;
+
+            return pageResultList;
         }
 
         /// <summary>
