@@ -339,18 +339,16 @@ namespace SearchEngine.Searching
             foreach (string language in searchLanguages)
             {
                 Dictionary<string, string> noiseWords = noiseWordDic.ContainsKey(language) ? noiseWordDic[language] : new Dictionary<string, string>();
-                int noOfRealWords = 0;
+                int noOfNoiseWords = 0;
 
                 foreach (string word in wordSplit)
                 {
-                    // Here noOfRealWords counts the noise words; the real count is worked out by
-                    // subtraction below.
                     if (noiseWords.ContainsKey(word))
-                        noOfRealWords++;
+                        noOfNoiseWords++;
                 }
 
-                result.Add(language, wordSplit.Length - noOfRealWords);
-                HttpContext.Current.Trace.Write("Words removed from noisewords: " + language + " = " + (wordSplit.Length - noOfRealWords));
+                result.Add(language, wordSplit.Length - noOfNoiseWords);
+                HttpContext.Current.Trace.Write("Words removed from noisewords: " + language + " = " + (wordSplit.Length - noOfNoiseWords));
             }
 
             return result;
