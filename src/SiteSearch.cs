@@ -401,8 +401,8 @@ namespace SearchEngine.Searching
             foreach (string key in keys)
             {
                 //uk
-                UkStemmer uc = new UkStemmer();
-                string value = uc.stemTerm(key);
+                UkStemmer uk = new UkStemmer();
+                string value = uk.stemTerm(key);
                 // When a stem equals an existing key, including the word itself, only the language
                 // tag is added, so each key is looked up once.
                 if (!wordDic.ContainsKey(value))
